@@ -23,7 +23,7 @@ public class BoardScene
 
     static AudioClip Clip(string name) => AudioClip.Create(name, 22050, 1, 44100, false);
 
-    static GameObject Make(string name, Transform parent, Vector3 localPosition, Vector3? box = null)
+    static GameObject Make(string name, Transform parent = null, Vector3 localPosition = default, Vector3? box = null)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent);
@@ -37,13 +37,13 @@ public class BoardScene
         return go;
     }
 
-    static T Add<T>(string name, Transform parent, Vector3 localPosition) where T : Component, new() =>
+    static T Add<T>(string name, Transform parent = null, Vector3 localPosition = default) where T : Component, new() =>
         Make(name, parent, localPosition).AddComponent<T>();
 
     /// <summary>An anchor carrying a thick "Obs" wall just outside its screen edge.</summary>
     static GameObject Anchor(string name, Vector3 outward, Vector3 size)
     {
-        var anchor = Make(name, null, Vector3.zero);
+        var anchor = Make(name);
         var wall = Make(name + "Wall", anchor.transform, outward, size);
         wall.tag = "Obs";
         wall.layer = WallsLayer;
@@ -60,33 +60,33 @@ public class BoardScene
         cam.orthographicSize = 10;
         cam.aspect = 0.6f;
 
-        var anchors = Add<Anchors>("Anchors", null, Vector3.zero);
+        var anchors = Add<Anchors>("Anchors");
         anchors.cam = cam;
         anchors.top = Anchor("Top", new Vector3(0, 0, 1), new Vector3(20, 4, 2));
         anchors.bottum = Anchor("Bottum", new Vector3(0, 0, -1), new Vector3(20, 4, 2));
         anchors.left = Anchor("Left", new Vector3(-1, 0, 0), new Vector3(2, 4, 30));
         anchors.right = Anchor("Right", new Vector3(1, 0, 0), new Vector3(2, 4, 30));
-        anchors.whiteBoundary = Make("WhiteBoundary", null, Vector3.zero);
+        anchors.whiteBoundary = Make("WhiteBoundary");
 
-        var audio = Add<AudioManager>("AudioManager", null, Vector3.zero);
-        audio.audioTemp = Add<AudioSource>("AudioTemp", null, Vector3.zero).gameObject;
+        var audio = Add<AudioManager>("AudioManager");
+        audio.audioTemp = Add<AudioSource>("AudioTemp").gameObject;
         audio.self = audio.gameObject.AddComponent<AudioSource>();
         audio.self.clip = Clip("Music");
         audio.self.loop = true;
-        audio.muteB = Make("MuteButton", null, Vector3.zero);
-        audio.unmuteB = Make("UnmuteButton", null, Vector3.zero);
+        audio.muteB = Make("MuteButton");
+        audio.unmuteB = Make("UnmuteButton");
         audio.unmuteB.SetActive(false);
         audio.click = Clip("Click");
         audio.playingList = new List<AudioSource>();
-        Add<TransformAnimations>("TransformAnimations", null, Vector3.zero);
+        Add<TransformAnimations>("TransformAnimations");
 
-        var manager = Add<StrikerManager>("StrikerManager", null, Vector3.zero);
-        manager.pool = Make("Pool", null, Vector3.zero).transform;
-        manager.radial = Add<Image>("Radial", null, Vector3.zero);
-        manager.levelmanager = Add<LevelManager>("LevelManager", null, Vector3.zero);
+        var manager = Add<StrikerManager>("StrikerManager");
+        manager.pool = Make("Pool").transform;
+        manager.radial = Add<Image>("Radial");
+        manager.levelmanager = Add<LevelManager>("LevelManager");
         manager.sample = Striker(manager);
 
-        scene.level = Add<Levels>("Level", null, Vector3.zero);
+        scene.level = Add<Levels>("Level");
         scene.ants.Add(Ant("Ant1", new Vector3(0, 0, 0), scene.level));
         scene.ants.Add(Ant("Ant2", new Vector3(0, 0, 4), scene.level));
         scene.level.ants.AddRange(scene.ants);
@@ -116,12 +116,12 @@ public class BoardScene
 
         var striker = go.AddComponent<Striker>();
         striker.manager = manager;
-        striker.meshCutter = Make("MeshCutter", go.transform, Vector3.zero);
+        striker.meshCutter = Make("MeshCutter", go.transform);
         striker.raycaster = Make("Raycaster", go.transform, new Vector3(0, 0, 0.9f));
-        striker.first = Add<LineRenderer>("Line", go.transform, Vector3.zero);
-        striker.reflector = Make("Reflector", go.transform, Vector3.zero);
+        striker.first = Add<LineRenderer>("Line", go.transform);
+        striker.reflector = Make("Reflector", go.transform);
         striker.endPointLineRenderer = Make("EndPoint", striker.reflector.transform, new Vector3(0, 0, 3));
-        striker.particle = Add<ParticleSystem>("Particle", go.transform, Vector3.zero);
+        striker.particle = Add<ParticleSystem>("Particle", go.transform);
         striker.shootSound.Add(Clip("Shoot"));
         striker.colliding.Add(Clip("Bounce"));
         go.SetActive(false);
@@ -143,7 +143,7 @@ public class BoardScene
             Make("Waypoint", ant.TargetObj, new Vector3(0, 0, 2 * i));
         }
 
-        ant.bloodParticle = Make(name + "Blood", null, Vector3.zero);
+        ant.bloodParticle = Make(name + "Blood");
         ant.bloodParticle.SetActive(false);
         ant.breaking.Add(Clip("Crack"));
         ant.head = Part("AntHead", ant, 0.9f);
@@ -162,10 +162,10 @@ public class BoardScene
         part.rgbd.constraints = RigidbodyConstraints.FreezeAll;
         part.anim = part.gameObject.AddComponent<Animation>();
         part.anim.Play();
-        part.blood = Make("Blood", part.transform, Vector3.zero);
+        part.blood = Make("Blood", part.transform);
         part.blood.SetActive(false);
-        part.shadow = Make("Shadow", part.transform, Vector3.zero);
-        part.splash = Make("Splash", part.transform, Vector3.zero);
+        part.shadow = Make("Shadow", part.transform);
+        part.splash = Make("Splash", part.transform);
         part.splash.AddComponent<SpriteRenderer>();
         part.splash.SetActive(false);
 

@@ -73,10 +73,10 @@ public class Striker : MonoBehaviour
                     rgbd.velocity = Vector3.zero;
 
                     // Each bounce keeps 20 percent less of the launch speed: 1, 0.8, 0.6 and so
-                    // on; at zero or below it resets to 0.1 so the striker never stops dead.
+                    // on; below 0.1 it resets to 0.1 so the striker never stops dead.
                     limiter -= .2f;
 
-                    if (limiter <= 0)
+                    if (limiter < .1f)
                     {
                         limiter = .1f;
                     }

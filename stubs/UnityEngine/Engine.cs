@@ -1,5 +1,5 @@
-// Stand-in for the Unity player loop, the stand-in's own entry: loads the scene built in code,
-// plays simulated frames and empties the scene. Not the Unity engine.
+// Stand-in for the Unity player loop (not the engine): loads the scene built in code, plays
+// simulated frames and empties the scene.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,10 +18,8 @@ namespace UnityEngine
         internal static bool loaded;
         static int frame;
 
-        /// <summary>Simulated seconds since the scene was loaded.</summary>
         public static double time { get; private set; }
 
-        /// <summary>Awake and OnEnable for every active object of the scene built so far.</summary>
         public static void Load()
         {
             loaded = true;
@@ -32,7 +30,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Empties the scene before the next one is built.</summary>
         public static void Clear()
         {
             objects.Clear();
@@ -46,7 +43,7 @@ namespace UnityEngine
 
         public static void Seconds(float seconds) => Frames((int)Math.Round(seconds / Time.deltaTime));
 
-        /// <summary>Each frame: pending Starts, physics, agents, coroutines that are due, then due destroys.</summary>
+        // Each frame: pending Starts, physics, agents, coroutines that are due, then due destroys.
         public static void Frames(int count)
         {
             for (int i = 0; i < count; i++)
@@ -127,7 +124,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls a script's method by name, private ones included; null when it has none.</summary>
         internal static object Send(Component c, string method, params object[] args) =>
             c.GetType().GetMethod(method, Members)?.Invoke(c, BindingFlags.DoNotWrapExceptions, null, args, null);
 
@@ -147,7 +143,6 @@ namespace UnityEngine
             return r;
         }
 
-        /// <summary>null waits a frame, WaitForSeconds that many simulated seconds.</summary>
         static void Advance(Coroutine r)
         {
             if (r.owner.destroyed || !r.body.MoveNext())

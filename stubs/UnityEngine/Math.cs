@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types, written from the game's calls; not the Unity engine.
+// Stand-in for Unity's math types; not the engine.
 using System;
 
 namespace UnityEngine
@@ -7,12 +7,7 @@ namespace UnityEngine
     {
         public float x, y, z;
 
-        public Vector3(float x, float y, float z)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-        }
+        public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
@@ -57,18 +52,12 @@ namespace UnityEngine
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
     }
 
-    /// <summary>Rotations; Euler angles in degrees, applied Z, then X, then Y, as Unity does.</summary>
+    // Euler angles in degrees, applied Z, then X, then Y, as Unity does.
     public struct Quaternion
     {
         public float x, y, z, w;
 
-        public Quaternion(float x, float y, float z, float w)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-            this.w = w;
-        }
+        public Quaternion(float x, float y, float z, float w) => (this.x, this.y, this.z, this.w) = (x, y, z, w);
 
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
@@ -87,7 +76,6 @@ namespace UnityEngine
 
         public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
-        /// <summary>An all-zero quaternion counts as identity.</summary>
         internal Quaternion Normalized()
         {
             float m = (float)Math.Sqrt(x * x + y * y + z * z + w * w);
@@ -117,7 +105,6 @@ namespace UnityEngine
             return d < 0 ? d + 360 : d;
         }
 
-        /// <summary>Faces along forward with the world's up: +Z forward, +Y up, +X right.</summary>
         public static Quaternion LookRotation(Vector3 forward)
         {
             if (forward.magnitude < 1e-6f)
@@ -156,7 +143,6 @@ namespace UnityEngine
     {
         static readonly System.Random generator = new System.Random();
 
-        /// <summary>max is exclusive.</summary>
         public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
 
         public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
@@ -166,13 +152,7 @@ namespace UnityEngine
     {
         public float r, g, b, a;
 
-        public Color(float r, float g, float b, float a)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
+        public Color(float r, float g, float b, float a) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
 
         public static Color yellow => new Color(1, 0.92f, 0.016f, 1);
         public static Color red => new Color(1, 0, 0, 1);
@@ -185,7 +165,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Simulated time: every frame is a fixed 0.02 s.</summary>
     public static class Time
     {
         public static float deltaTime => 0.02f;

@@ -1,5 +1,4 @@
-// Stand-in for Unity's object model (objects, transforms, scripts, coroutines), written from the
-// game's calls; not the Unity engine. Engine drives it.
+// Stand-in for Unity's objects, transforms, scripts and coroutines; not the engine.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,7 +16,7 @@ namespace UnityEngine
 
         static bool Gone(Object o) => o is null || o.destroyed;
 
-        /// <summary>A destroyed object compares equal to null, as the scripts' null checks expect.</summary>
+        // A destroyed object equals null.
         public static bool operator ==(Object a, Object b) => Gone(a) ? Gone(b) : !Gone(b) && ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object o) => base.Equals(o);
@@ -30,10 +29,8 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             Clone(original, parent, position, rotation);
 
-        /// <summary>
-        /// Copies the object with its children and components, every field included; references into
-        /// the original's hierarchy are pointed at the copy's own parts.
-        /// </summary>
+        // Copies every field of the object, its children and components; references into the
+        // original's hierarchy point at the copy's own parts.
         static T Clone<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
         {
             var source = original as GameObject ?? (original as Component).gameObject;
@@ -125,7 +122,6 @@ namespace UnityEngine
             return component;
         }
 
-        /// <summary>Awake (the first time) and OnEnable reach the scripts when the object becomes active.</summary>
         public void SetActive(bool value)
         {
             bool was = activeInHierarchy;
@@ -156,7 +152,7 @@ namespace UnityEngine
         public bool enabled = true;
     }
 
-    /// <summary>Position and rotation in the world through the parent chain; parent scale is ignored.</summary>
+    // The world pose goes through the parent chain; parent scale is ignored.
     public class Transform : Component
     {
         public Vector3 localPosition;
@@ -186,7 +182,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index) => children[index];
 
-        /// <summary>Keeps the world pose; null makes a root.</summary>
         public void SetParent(Transform p)
         {
             var pos = position;
@@ -205,7 +200,6 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool awoken, started;
 
-        /// <summary>Runs at once to its first yield.</summary>
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.Run(this, routine, null);
 
         public Coroutine StartCoroutine(string methodName) => Engine.Run(this, (IEnumerator)Engine.Send(this, methodName), methodName);

@@ -1,5 +1,5 @@
-// Stand-in for the Unity components that the game only sets and reads: nothing is drawn or heard,
-// and agents walk straight. Written from the game's calls; not the Unity engine.
+// Stand-in for the Unity components that the game sets and reads; not the engine: nothing is
+// drawn or heard, and agents walk straight.
 using System;
 using System.Collections.Generic;
 
@@ -66,7 +66,6 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>Orthographic: a viewport point maps through the camera's own axes.</summary>
     public class Camera : Behaviour
     {
         public bool orthographic;
@@ -88,7 +87,6 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.AI
 {
-    /// <summary>No mesh is baked: every point is walkable and the agent walks straight on the floor plane.</summary>
     public class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f;

@@ -1,5 +1,5 @@
-// Stand-in for Unity's physics, written from the game's calls; not the Unity engine and no solver:
-// colliders are axis-aligned boxes, bodies move by their velocity, and only the scripts change it.
+// Stand-in for Unity's physics, not the engine and no solver: colliders are axis-aligned boxes and
+// bodies move by their velocity, which only the scripts change.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -79,7 +79,6 @@ namespace UnityEngine
         static IEnumerable<Collider> Colliders() =>
             Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Collider>();
 
-        /// <summary>Moves the bodies, then sends the enter messages of the pairs that begin to overlap.</summary>
         internal static void Step(List<Component> live)
         {
             foreach (var body in live.OfType<Rigidbody>().Where(b => !b.isKinematic))
@@ -138,7 +137,7 @@ namespace UnityEngine
             touching = now;
         }
 
-        /// <summary>The centre of the overlap, and the axis along which it is thinnest.</summary>
+        // The centre of the overlap, and the axis along which it is thinnest.
         static bool Overlap(Collider a, Collider b, out int axis, out Vector3 point)
         {
             axis = 0;
@@ -229,7 +228,7 @@ namespace UnityEngine
         {
             var end = origin + direction.normalized * maxDistance;
             return Colliders().Where(c => (layerMask & 1 << c.gameObject.layer) != 0 && Nearest(c, origin, end) <= radius)
-                .Select(c => new RaycastHit { point = c.transform.position, transform = c.transform }).ToArray();
+                .Select(c => new RaycastHit { transform = c.transform }).ToArray();
         }
 
         /// <summary>The distance to a box is convex along the segment, so a ternary search finds its least.</summary>
@@ -239,16 +238,8 @@ namespace UnityEngine
 
             for (int k = 0; k < 40; k++)
             {
-                float m1 = lo + (hi - lo) / 3, m2 = hi - (hi - lo) / 3;
-
-                if (Distance(c, Vector3.Lerp(from, to, m1)) < Distance(c, Vector3.Lerp(from, to, m2)))
-                {
-                    hi = m2;
-                }
-                else
-                {
-                    lo = m1;
-                }
+                float a = (2 * lo + hi) / 3, b = (lo + 2 * hi) / 3;
+                (lo, hi) = Distance(c, Vector3.Lerp(from, to, a)) < Distance(c, Vector3.Lerp(from, to, b)) ? (lo, b) : (a, hi);
             }
 
             return Distance(c, Vector3.Lerp(from, to, lo));
