@@ -41,6 +41,8 @@ namespace UnityEngine
             time = 0;
         }
 
+        internal static IEnumerable<Component> Live() => objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components);
+
         public static void Seconds(float seconds) => Frames((int)Math.Round(seconds / Time.deltaTime));
 
         // Each frame: pending Starts, physics, agents, coroutines that are due, then due destroys.
@@ -50,7 +52,7 @@ namespace UnityEngine
             {
                 frame++;
                 time = frame * (double)Time.deltaTime;
-                var live = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).ToList();
+                var live = Live().ToList();
 
                 foreach (var b in live.OfType<MonoBehaviour>().Where(b => b.awoken && b.enabled && !b.started))
                 {

@@ -76,8 +76,7 @@ namespace UnityEngine
     {
         internal static HashSet<(int, int)> touching = new HashSet<(int, int)>();
 
-        static IEnumerable<Collider> Colliders() =>
-            Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Collider>();
+        static IEnumerable<Collider> Colliders() => Engine.Live().OfType<Collider>();
 
         internal static void Step(List<Component> live)
         {
