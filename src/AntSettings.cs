@@ -70,7 +70,7 @@ public class AntSettings : MonoBehaviour
         StartCoroutine(playAnim(tail));
 
         // Restarts itself by name, giving an endless idle-then-walk loop until the object is
-        // disabled.
+        // disabled or the ant dies.
         StartCoroutine("_changeTarget");
     }
 
@@ -105,6 +105,7 @@ public class AntSettings : MonoBehaviour
         }
 
         antDead = true;
+        StopCoroutine("_changeTarget");
 
         lvl.antHunted(this);
 

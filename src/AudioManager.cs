@@ -36,7 +36,7 @@ public class AudioManager : MonoBehaviour
     /// Plays a clip on a fresh pooled-less source under this object; volume 0 by default means
     /// callers must pass a volume to hear it.
     /// </summary>
-    public void playAudio(AudioClip clip, float volume = 0, bool destroy = false, bool loopType = false)
+    public void playAudio(AudioClip clip, float volume = 0, bool destroy = true, bool loopType = false)
     {
         GameObject temp = Instantiate(audioTemp);
         temp.transform.SetParent(transform);
