@@ -12,7 +12,7 @@ public class AntBehaviour : MonoBehaviour
     public LayerMask masksTarget;
     public LayerMask masksObstacle;
 
-    private GameObject temp;
+    private GameObject lookAtHelper;
 
     Transform currentFollowingT;
     Transform currentFollowingO;
@@ -30,17 +30,17 @@ public class AntBehaviour : MonoBehaviour
     float sphereCastRadiusT = 10;
     float sphereCastRadiusO = 5;
 
-    float multiplyerT = 1;
-    float multiplyerO = 1;
+    float multiplierT = 1;
+    float multiplierO = 1;
 
 
     private void Start()
     {
         // An empty child is used only as a LookAt helper to get the yaw toward a target without
         // turning the ant itself.
-        temp = new GameObject();
-        temp.transform.SetParent(transform);
-        temp.transform.localPosition = Vector3.zero;
+        lookAtHelper = new GameObject();
+        lookAtHelper.transform.SetParent(transform);
+        lookAtHelper.transform.localPosition = Vector3.zero;
 
         rgbd = GetComponent<Rigidbody>();
 
@@ -53,7 +53,7 @@ public class AntBehaviour : MonoBehaviour
         {
             yield return null;
             sweetFinder();
-            obstaclerFinder();
+            obstacleFinder();
 
             // diffO and diffT are reset to 0 when nothing is found, so with no obstacle in range
             // diffO is 0 and the obstacle branch wins, holding rotationO.
@@ -63,13 +63,13 @@ public class AntBehaviour : MonoBehaviour
 
                 // Speed is one unit forward plus a part scaled by the multiplier; with multiplier
                 // 1 and normalSpeed 1 that is 1.25.
-                rgbd.velocity = transform.forward + transform.forward * 0.25f * multiplyerT * normalSpeed;
+                rgbd.velocity = transform.forward + transform.forward * 0.25f * multiplierT * normalSpeed;
             }
             else
             {
                 transform.rotation = rotationO;
 
-                rgbd.velocity = transform.forward + transform.forward * 0.25f * multiplyerO * normalSpeed;
+                rgbd.velocity = transform.forward + transform.forward * 0.25f * multiplierO * normalSpeed;
             }
         }
     }
@@ -106,21 +106,21 @@ public class AntBehaviour : MonoBehaviour
                 }
             }
 
-            temp.transform.LookAt(currentFollowingT);
+            lookAtHelper.transform.LookAt(currentFollowingT);
             diffT = Mathf.Abs(Vector3.Distance(transform.position, currentFollowingT.position));
             // The multiplier eases toward the gap between 14 and the distance, never below 1; a
             // target 4 away gives 10, so close targets turn and move faster.
-            multiplyerT = Mathf.Lerp(multiplyerT, Mathf.Abs(sphereCastRadiusT * 1.4f - diffT) < 1 ? 1 : Mathf.Abs(sphereCastRadiusT * 1.4f - diffT), Time.deltaTime * 2);
-            rotationT = Quaternion.Lerp(transform.rotation, new Quaternion(transform.rotation.x, temp.transform.rotation.y, transform.rotation.z, temp.transform.rotation.w), Time.deltaTime * multiplyerT);
+            multiplierT = Mathf.Lerp(multiplierT, Mathf.Abs(sphereCastRadiusT * 1.4f - diffT) < 1 ? 1 : Mathf.Abs(sphereCastRadiusT * 1.4f - diffT), Time.deltaTime * 2);
+            rotationT = Quaternion.Lerp(transform.rotation, new Quaternion(transform.rotation.x, lookAtHelper.transform.rotation.y, transform.rotation.z, lookAtHelper.transform.rotation.w), Time.deltaTime * multiplierT);
         }
         else
         {
-            multiplyerT = 1;
+            multiplierT = 1;
             currentFollowingT = null;
         }
     }
 
-    void obstaclerFinder()
+    void obstacleFinder()
     {
         //obstacle Finder
 
@@ -154,17 +154,17 @@ public class AntBehaviour : MonoBehaviour
                 }
             }
 
-            temp.transform.LookAt(currentFollowingO);
+            lookAtHelper.transform.LookAt(currentFollowingO);
             diffO = Mathf.Abs(Vector3.Distance(transform.position, currentFollowingO.position));
             // Closer obstacles give a larger multiplier; one 3 away gives 10 - 3 = 7.
-            multiplyerO = Mathf.Abs(sphereCastRadiusO * 2 - diffO);
+            multiplierO = Mathf.Abs(sphereCastRadiusO * 2 - diffO);
             // The yaw component is negated so the ant turns away from the obstacle rather than
             // toward it.
-            rotationO = Quaternion.Lerp(transform.rotation, new Quaternion(transform.rotation.x, -temp.transform.rotation.y, transform.rotation.z, temp.transform.rotation.w), Time.deltaTime * 20);
+            rotationO = Quaternion.Lerp(transform.rotation, new Quaternion(transform.rotation.x, -lookAtHelper.transform.rotation.y, transform.rotation.z, lookAtHelper.transform.rotation.w), Time.deltaTime * 20);
         }
         else
         {
-            multiplyerO = 1;
+            multiplierO = 1;
             currentFollowingO = null;
         }
     }

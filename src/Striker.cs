@@ -25,17 +25,17 @@ public class Striker : MonoBehaviour
     float limiter;
 
     GameObject col;
-    float intialForce;
+    float initialForce;
 
     /// <summary>
     /// Launch speed is 50 times the charge; the manager clamps the charge to 0.1 to 1, giving 5 to
     /// 50.
     /// </summary>
-    public void shoot(float forceMultipliyer = 1)
+    public void shoot(float forceMultiplier = 1)
     {
         limiter = 1;
-        forcem = forceMultipliyer;
-        intialForce = 50 * forceMultipliyer;
+        forcem = forceMultiplier;
+        initialForce = 50 * forceMultiplier;
 
         AudioManager.ins.playAudio(shootSound[Random.Range(0, shootSound.Count)], .25f);
 
@@ -47,7 +47,7 @@ public class Striker : MonoBehaviour
         shooted = true;
         first.enabled = false;
 
-        rgbd.velocity = transform.forward * intialForce;
+        rgbd.velocity = transform.forward * initialForce;
 
         StartCoroutine("SpeedCheck");
     }
@@ -66,9 +66,9 @@ public class Striker : MonoBehaviour
                     AudioManager.ins.playAudio(colliding[Random.Range(0, colliding.Count)], .1f);
 
                     // The new heading mirrors the old one about the contact normal.
-                    Vector3 refectgingDirection = Vector3.Reflect(transform.forward, collision.contacts[0].normal);
+                    Vector3 reflectingDirection = Vector3.Reflect(transform.forward, collision.contacts[0].normal);
 
-                    transform.rotation = Quaternion.LookRotation(refectgingDirection);
+                    transform.rotation = Quaternion.LookRotation(reflectingDirection);
 
                     rgbd.velocity = Vector3.zero;
 
@@ -81,7 +81,7 @@ public class Striker : MonoBehaviour
                         limiter = .1f;
                     }
 
-                    rgbd.velocity = transform.forward * limiter * intialForce;
+                    rgbd.velocity = transform.forward * limiter * initialForce;
                     // Pitch and roll are cleared so the reflected heading stays on the horizontal
                     // plane.
                     transform.eulerAngles = new Vector3(0, transform.eulerAngles.y, 0);
