@@ -33,7 +33,7 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays a clip on a fresh pooled-less source under this object; volume 0 by default means
+    /// Plays a clip on a fresh, unpooled source under this object; volume 0 by default means
     /// callers must pass a volume to hear it.
     /// </summary>
     public void playAudio(AudioClip clip, float volume = 0, bool destroy = true, bool loopType = false)
@@ -85,15 +85,15 @@ public class AudioManager : MonoBehaviour
     /// Named-clip variant: a non-looping source is always destroyed after playing, a looping one is
     /// kept.
     /// </summary>
-    public void playAudio(string clipName, float volume = 0, bool looptype = false)
+    public void playAudio(string clipName, float volume = 0, bool loopType = false)
     {
         GameObject temp = Instantiate(audioTemp);
         temp.transform.SetParent(transform);
 
         AudioSource source = temp.GetComponent<AudioSource>();
         source.playOnAwake = false;
-        source.loop = looptype;
-        play(clipName, source, volume, looptype == false ? true : false, looptype);
+        source.loop = loopType;
+        play(clipName, source, volume, !loopType, loopType);
     }
 
     /// <summary>
@@ -142,20 +142,20 @@ public class AudioManager : MonoBehaviour
         }
     }
 
-    void removeObj(AudioSource sorce)
+    void removeObj(AudioSource source)
     {
-        StartCoroutine(_removeObj(sorce));
+        StartCoroutine(_removeObj(source));
     }
 
-    IEnumerator _removeObj(AudioSource sorce)
+    IEnumerator _removeObj(AudioSource source)
     {
         // Waits one clip length, so the source must still hold its clip when this coroutine
         // starts.
-        yield return new WaitForSeconds(sorce.clip.length);
+        yield return new WaitForSeconds(source.clip.length);
 
         try
         {
-            playingList.Remove(sorce);
+            playingList.Remove(source);
         }
         catch { }
     }

@@ -9,7 +9,7 @@ public class BlackHoleSystem : MonoBehaviour
 {
     public BlackHoleSystem outPost;
 
-    Vector3 vecity;
+    Vector3 savedVelocity;
 
     Vector3 cutterScale;
 
@@ -24,7 +24,7 @@ public class BlackHoleSystem : MonoBehaviour
 
             Rigidbody r = collision.gameObject.GetComponent<Rigidbody>();
 
-            vecity = r.velocity;
+            savedVelocity = r.velocity;
             r.velocity = Vector3.zero;
 
             cutterScale = collision.transform.localScale;
@@ -34,7 +34,7 @@ public class BlackHoleSystem : MonoBehaviour
             // Kinematic during transit so the striker neither moves nor collides between holes.
             r.isKinematic = true;
 
-            outPost.AcceptInComing(r, cutterScale, vecity);
+            outPost.AcceptInComing(r, cutterScale, savedVelocity);
 
             StartCoroutine("giveBack");
         }

@@ -21,7 +21,7 @@ public class StrikerManager : MonoBehaviour
     Striker current;
 
     public float power;
-    bool powerIncreserIsOn;
+    bool powerIncreaserIsOn;
 
     public Image radial;
 
@@ -67,8 +67,8 @@ public class StrikerManager : MonoBehaviour
         // Charge state resets even without a current striker, so the next press starts from zero.
         radial.fillAmount = 0;
 
-        StopCoroutine("IncresePowerIE");
-        powerIncreserIsOn = false;
+        StopCoroutine("IncreasePowerIE");
+        powerIncreaserIsOn = false;
         power = 0;
 
         current = null;
@@ -86,17 +86,17 @@ public class StrikerManager : MonoBehaviour
 
     public void IncreasePower()
     {
-        if(powerIncreserIsOn)
+        if(powerIncreaserIsOn)
         {
             return;
         }
 
         // The flag keeps repeated presses from starting a second charging coroutine.
-        powerIncreserIsOn = true;
-        StartCoroutine("IncresePowerIE");
+        powerIncreaserIsOn = true;
+        StartCoroutine("IncreasePowerIE");
     }
 
-    IEnumerator IncresePowerIE()
+    IEnumerator IncreasePowerIE()
     {
         radial.fillAmount = 0;
         while (true)
